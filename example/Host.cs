@@ -72,7 +72,7 @@ public static class Host {
 				}
 				break;
 			case "click":
-				Button button = Named (w[1])?.GetComponent<Button> ();
+				Button button = GameObject.Find (w[1])?.GetComponent<Button> ();
 				if (button == null) {
 					Console.WriteLine ("no button " + w[1]);
 					return;
