@@ -217,7 +217,7 @@ namespace UnityEngine {
 		internal static void Later (MonoBehaviour by, float time, Action run) { timers.Add ((by, now + time, run)); }
 
 		static void Each (Func<MonoBehaviour, bool> when, Action<MonoBehaviour> run) {
-			var scripts = objects.Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<MonoBehaviour> ()).ToList ();
+			var scripts = objects.SelectMany (o => o.components.OfType<MonoBehaviour> ()).ToList ();
 			foreach (MonoBehaviour s in scripts) if (s != null && s.gameObject.activeInHierarchy && when (s)) run (s);
 		}
 
