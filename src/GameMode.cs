@@ -290,7 +290,8 @@ public class GameMode : MonoBehaviour {
 
     public void DestroyedGoal() {
 		
-		if (ShootoutMode) {
+		if (ShootoutMode && GameStatus < 4) {
+			GameStatus = 4;
 			Invoke("newRound", .5f);
 		} else if (GameStatus < 4) {
 			GameStatus = 4;

@@ -148,15 +148,17 @@ public class JobTests {
 	public void ShootoutRoundsResetAndKeepTheBestStars () {
 		Start ("pref StarsLevel3 2", "level 3 shootout");
 		Shoot ();
-		Run ("enter Puck Goal", "wait 0.6");
-		Assert.Null (Find ("Puck"));
-		Assert.Equal (1, game.GameStatus);
-		Assert.Equal (-2.5f, Find ("Player").transform.position.y);
-		Shoot ();
 		Find ("Puck-3").transform.position = new Vector3 (0f, 6f);
-		Run ("hit Puck-2 Blade", "wait 0.6");
+		Run ("enter Puck Goal", "hit Puck-2 Blade", "wait 0.6");
+		Assert.Null (Find ("Puck"));
 		Assert.Null (Find ("Puck-2"));
 		Assert.Equal (1f, Find ("Puck-3").transform.position.y);
+		Assert.Equal (1, game.GameStatus);
+		Assert.Equal (-2.5f, Find ("Player").transform.position.y);
+		// The blade is hit just before the bodies slow: the round still counts once.
+		Shoot ();
+		Run ("wait 1.4", "hit Puck-3 Blade", "wait 0.6");
+		Assert.Equal (2, game.shotsTaken);
 		Shoot ();
 		Run ("wait 3");
 		Assert.Equal ("ROOKIE", Text ("RedMessage"));
