@@ -30,7 +30,7 @@ public class HorzPlayer : MonoBehaviour {
 		// startPos is shifted half a range the other way, so the turn points sit at the start spot
 		// and one full horzLimit away.
 		bounds = (MoveLeftFirst ? -horzLimit / 2 : horzLimit / 2);
-		startPos = new Vector2((float)(opponent.position.x+bounds), (float)(opponent.position.y));
+		startPos = new Vector2(opponent.position.x+bounds, opponent.position.y);
 	}
 	
 	void Update () {
