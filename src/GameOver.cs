@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class GameOver : MonoBehaviour {
 
-	static UnityEngine.Events.UnityAction an;
-
 	// Use this for initialization
 	void Start () {
 	
