@@ -168,12 +168,12 @@ public class GameMode : MonoBehaviour {
 			if (ShootoutMode) {
 				// A puck already destroyed by scoring counts as stopped, so the round can still
 				// end.
-				float pX = GameObject.Find("Puck") != null ? GameObject.Find("Puck").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
-				float pX2 = GameObject.Find("Puck-2") != null ? GameObject.Find("Puck-2").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
-				float pX3 = GameObject.Find("Puck-3") != null ? GameObject.Find("Puck-3").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
+				float puckSpeed = GameObject.Find("Puck") != null ? GameObject.Find("Puck").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
+				float puck2Speed = GameObject.Find("Puck-2") != null ? GameObject.Find("Puck-2").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
+				float puck3Speed = GameObject.Find("Puck-3") != null ? GameObject.Find("Puck-3").GetComponent<Rigidbody2D>().velocity.magnitude : 0f;
 				// All three pucks and the player must be slower than playerSlowSpeed before the
 				// shot is over.
-				if (player.GetComponent<Rigidbody2D>().velocity.magnitude < playerSlowSpeed && pX < playerSlowSpeed && pX2 < playerSlowSpeed && pX3 < playerSlowSpeed) {
+				if (player.GetComponent<Rigidbody2D>().velocity.magnitude < playerSlowSpeed && puckSpeed < playerSlowSpeed && puck2Speed < playerSlowSpeed && puck3Speed < playerSlowSpeed) {
 					// Set to 4 before newRound so this branch does not fire again on the next
 					// physics step.
 					GameStatus = 4;
