@@ -40,7 +40,7 @@ public class GameMode : MonoBehaviour {
 	public PullCircle ps;
     CameraMove cm;
     public Transform player;
-    CircleCollider2D playerSprite;
+    CircleCollider2D playerCollider;
     bool playerPropelled;
     Animator playerAnimation;
 	public bool playerHitPuck;
@@ -81,7 +81,7 @@ public class GameMode : MonoBehaviour {
         player = GameObject.Find("Player").GetComponent<Transform>();
         blueline = GameObject.Find("Blue Line").GetComponent<Transform>();
         blueLineBox = blueline.GetComponent<BoxCollider2D>();
-        playerSprite = player.GetComponent<CircleCollider2D>();
+        playerCollider = player.GetComponent<CircleCollider2D>();
         playerAnimation = player.GetComponent<Animator>();
 		// A missing "CurrentLevel" pref reads as 0, so the level label shows "LEVEL 0" until a
 		// level has been saved.
@@ -144,11 +144,11 @@ public class GameMode : MonoBehaviour {
         }
 		
 		if (GameStatus == 2 || (GameStatus == 3 && !playerPropelled )) {
-            float vSXR = player.position.x + playerSprite.bounds.size.x / 2;
-            float vSXL = player.position.x - playerSprite.bounds.size.x / 2;
+            float vSXR = player.position.x + playerCollider.bounds.size.x / 2;
+            float vSXL = player.position.x - playerCollider.bounds.size.x / 2;
             // Bend the line toward whichever edge of the player faces away from the spawn, so it
             // looks stretched by the body.
-            float vSY = player.position.y - playerSprite.bounds.size.y / 2 > ps.spawn.position.y ? player.position.y + playerSprite.bounds.size.y / 2 : player.position.y - playerSprite.bounds.size.y / 2;
+            float vSY = player.position.y - playerCollider.bounds.size.y / 2 > ps.spawn.position.y ? player.position.y + playerCollider.bounds.size.y / 2 : player.position.y - playerCollider.bounds.size.y / 2;
 
             curveLine.MakeCurve(leftRink, new Vector3(vSXL, vSY), rightRink, new Vector3(vSXR, vSY));
             curveLine.SetWidth(newBlueLineWidth);
