@@ -144,19 +144,19 @@ public class GameMode : MonoBehaviour {
         }
 		
 		if (GameStatus == 2 || (GameStatus == 3 && !playerPropelled )) {
-            float vSXR = player.position.x + playerCollider.bounds.size.x / 2;
-            float vSXL = player.position.x - playerCollider.bounds.size.x / 2;
+            float playerRightX = player.position.x + playerCollider.bounds.size.x / 2;
+            float playerLeftX = player.position.x - playerCollider.bounds.size.x / 2;
             // Bend the line toward whichever edge of the player faces away from the spawn, so it
             // looks stretched by the body.
-            float vSY = player.position.y - playerCollider.bounds.size.y / 2 > ps.spawn.position.y ? player.position.y + playerCollider.bounds.size.y / 2 : player.position.y - playerCollider.bounds.size.y / 2;
+            float playerEdgeY = player.position.y - playerCollider.bounds.size.y / 2 > ps.spawn.position.y ? player.position.y + playerCollider.bounds.size.y / 2 : player.position.y - playerCollider.bounds.size.y / 2;
 
-            curveLine.MakeCurve(leftRink, new Vector3(vSXL, vSY), rightRink, new Vector3(vSXR, vSY));
+            curveLine.MakeCurve(leftRink, new Vector3(playerLeftX, playerEdgeY), rightRink, new Vector3(playerRightX, playerEdgeY));
             curveLine.SetWidth(newBlueLineWidth);
             curveLine.Draw3D();
 
             // Once the player's edge passes the line's rest height the band is released and
             // redrawn straight, once per shot.
-            if (GameStatus == 3 && vSY > leftRink.y) {
+            if (GameStatus == 3 && playerEdgeY > leftRink.y) {
                 playerPropelled = true;
                 createbottomBlueLine();
             }
