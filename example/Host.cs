@@ -47,8 +47,8 @@ public static class Host {
 				// Two fingers at the screen's edges move D pixels further apart for one frame.
 				float d = Number (w[1]) / 2f;
 				Input.touches = new[] {
-					new Touch { position = new Vector2 (-d, 480f), deltaPosition = new Vector2 (-d, 0f) },
-					new Touch { position = new Vector2 (Screen.width + d, 480f), deltaPosition = new Vector2 (d, 0f) } };
+					new Touch { position = new Vector2 (-d, Screen.height / 2f), deltaPosition = new Vector2 (-d, 0f) },
+					new Touch { position = new Vector2 (Screen.width + d, Screen.height / 2f), deltaPosition = new Vector2 (d, 0f) } };
 				Frames (1);
 				Input.touches = new Touch[0];
 				break;
